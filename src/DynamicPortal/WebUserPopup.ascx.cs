@@ -1,0 +1,40 @@
+#region Using Directives
+using System;
+using System.Web.UI;
+#endregion Using Directitves
+
+namespace Welririx.DynamicPortal
+{
+
+    /// <summary>
+    ///		Summary description for WebUserPopup.
+    /// </summary>
+    public abstract class WebUserPopup : System.Web.UI.UserControl
+    {
+    
+        private void Page_Load(object sender, System.EventArgs e)
+        {
+        }
+
+        override protected void OnInit(EventArgs e)
+        {
+            //
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+            //
+            InitializeComponent();
+            base.OnInit(e);
+        }
+		
+        /// <summary>
+        ///		Required method for Designer support - do not modify
+        ///		the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.Load += new System.EventHandler(this.Page_Load); 
+        }
+
+
+
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+using Welririx.Core.Metadata;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Security;
+using Welririx.Core.Reporting;
+using Welririx.UI.Web.Controls;
+using Welririx.Core.Messaging;
+
+namespace Welririx.DynamicPortal
+{
+	/// <summary>
+	/// Summary description for WebUserViewer.
+	/// </summary>
+	public class WebUserViewer : Welririx.UI.Web.Controls.InfoViewerPage
+	{
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{           
+			this.HeaderTitle = "User Information";
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+        #endregion
+	}
+
+}
