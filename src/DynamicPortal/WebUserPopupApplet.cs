@@ -30,6 +30,13 @@ namespace Welririx.DynamicPortal
 
         #region "Public Applet Commands"
         
+        public override Result GetMainBusObjPageCollection(out BusObjPageCollection BusObjColl)
+        {
+            BusObjColl = new BusObjPageCollection();
+            BusObjColl.Add(new BusObjPageItem("WebUserPopup.ascx", "Welririx.DynamicPortal.WebUserPopupApplet", "WebUser"));
+            return Result.Success;
+        }
+
         public override Result InitView()
         {
             return base.InitView(true, PagePath + "/WebUserPopup.ascx");
