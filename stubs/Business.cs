@@ -117,5 +117,7 @@ namespace Welririx.Core.Metadata
     public class CodeItem
     {
         public string Code { get; set; }
+
+        public override string ToString() => Code;
     }
 }
