@@ -32,10 +32,12 @@ namespace Security.Tests
 
             Assert.True(applet.OnSaveNewWebUser().IsSuccess);
             var row = Host.Store.Get("WebUser", user.WebUserKey);
-            Assert.Equal("jane", row["Password"]);
+            // A random initial password, not the user name, shown to the creator
+            Assert.NotEqual("jane", row["Password"]);
             Assert.Equal("jane@example.org", row["emailAddress"]);
             Assert.Equal(true, row["IsPasswordResetRequired"]);
-            Assert.Equal("CloseModalView " + user.WebUserKey, applet.HostLog[1]);
+            Assert.Equal(new[] { "MessageBox The initial password of jane is " + row["Password"], "CloseModalView " + user.WebUserKey },
+                applet.HostLog.GetRange(1, 2));
 
             applet.Close();
             Assert.Equal("", applet.ContactEmail);

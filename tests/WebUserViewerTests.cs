@@ -134,7 +134,9 @@ namespace Security.Tests
             Assert.False(log.Refreshed);
 
             Assert.True(box.Answer("YES").IsSuccess);
-            Assert.Equal("ann", Stored(key, "Password"));
+            Assert.NotEqual("ann", Stored(key, "Password"));
+            Assert.NotEqual("secret", Stored(key, "Password"));
+            Assert.Equal("MessageBox The new password of ann is " + Stored(key, "Password"), viewer.HostLog.Last());
             Assert.Equal(true, Stored(key, "IsPasswordResetRequired"));
             Assert.True(log.Refreshed);
         }

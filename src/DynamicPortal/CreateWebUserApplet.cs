@@ -44,7 +44,7 @@ namespace Welririx.DynamicPortal
         /// <summary>
         /// Gets/Sets the contact key
         /// </summary>
-        /// <returns>The contact key, or 1 if none is set</returns>
+        /// <returns>The contact key, or 0 if none is set</returns>
         public int ContactKey
         {
             get
@@ -52,7 +52,7 @@ namespace Welririx.DynamicPortal
                 if (GetStateValue(m_CONTACTKEY) != null)
                     return Converter.CastToInt(GetStateValue(m_CONTACTKEY));
                 else
-                    return 1;
+                    return 0;
             }
             set { SaveStateValue(m_CONTACTKEY, value); }
         }
@@ -273,14 +273,17 @@ namespace Welririx.DynamicPortal
                 IWebUser webUserObject = (IWebUser)CompList.GetByID(m_WebUser);
                 if (webUserObject != null)
                 {
-                    // Initialize security to username
-                    webUserObject.Password = webUserObject.UserName;
+                    // Initialize security to a random password, to be changed at the first sign-in
+                    webUserObject.Password = WebUser.NewPassword();
                     webUserObject.emailAddress = ContactEmail;
 
                     res = webUserObject.Add();
 
                     if ( res.IsSuccess )
+                    {
+                        OpenMessageBox("The initial password of " + webUserObject.UserName + " is " + webUserObject.Password);
                         res = CloseModalView(webUserObject.WebUserKey); 
+                    }
                 }
             }
             return res;

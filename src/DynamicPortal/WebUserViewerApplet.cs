@@ -205,6 +205,7 @@ namespace Welririx.DynamicPortal
                     res = oWebUser.ResetPassword();
                     if (res.IsSuccess)
                     {
+                        OpenMessageBox("The new password of " + oWebUser.UserName + " is " + oWebUser.Password);
                         res = ReloadLogGrid(); 
                     }
                 }

@@ -81,7 +81,8 @@ namespace Welririx.Core.AccessControl
             if (res.IsSuccess)
             {
                 res = accessUserObject.CommitTransaction();
-                OpenMessageBox("User deleted successfully");
+                if (res.IsSuccess)
+                    OpenMessageBox("User deleted successfully");
             }
             else
             {
