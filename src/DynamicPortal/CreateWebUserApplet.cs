@@ -359,7 +359,7 @@ namespace Welririx.DynamicPortal
                         // Search criteria ...
                         DBOperativeCollection oSearch = new DBOperativeCollection();
                         oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.UserName", ComparisonOperator.EQ, username));
-                        oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.WebUserKey", ComparisonOperator.NOTEQ, (int)oUserInfo.WebUserKey));
+                        oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.WebUserKey", ComparisonOperator.NOTEQ, oUserInfo.WebUserKey));
 
 
                         // load records

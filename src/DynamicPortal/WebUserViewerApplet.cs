@@ -362,7 +362,7 @@ namespace Welririx.DynamicPortal
                         // Search criteria ...
                         DBOperativeCollection oSearch = new DBOperativeCollection();
                         oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.UserName", ComparisonOperator.EQ, username));
-                        oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.WebUserKey", ComparisonOperator.NOTEQ, (int)webUserObject.WebUserKey));
+                        oSearch.Add(new IDOperativeByCommonID("DynamicPortal", "WebUser.WebUserKey", ComparisonOperator.NOTEQ, webUserObject.WebUserKey));
 
 
                         // load records
