@@ -68,11 +68,11 @@ namespace Welririx.DynamicPortal
                 if (ctrlId == null || (bool)GetControlValue(ctrlId))
                 {
                     // Effective only
-                    string calee = "DynamicPortal";
+                    string callee = "DynamicPortal";
                     string bo = "WebUser";
                     DBOperativeCollection dboColl = new DBOperativeCollection();
-                    dboColl.Add(new IDOperativeByCommonID(calee, bo + ".ExpireDate", ComparisonOperator.ISNULL, "null"));
-                    dboColl.Add(new IDOperativeByCommonID(calee, bo + ".ExpireDate", ComparisonOperator.GT, ServerApplication.GetDateToday()));
+                    dboColl.Add(new IDOperativeByCommonID(callee, bo + ".ExpireDate", ComparisonOperator.ISNULL, "null"));
+                    dboColl.Add(new IDOperativeByCommonID(callee, bo + ".ExpireDate", ComparisonOperator.GT, ServerApplication.GetDateToday()));
                     wheres.Add(new IDOpNestCollection(dboColl, Concatinator.Or, Concatinator.and));
                 }
 

@@ -33,21 +33,21 @@ namespace Welririx.DynamicPortal
 
         #region "Public base class overrides"
 
-        public override Result InitView(object userNode)
+        public override Result InitView(object oKey)
         {
             Result res = Result.Success;
 
-            if (userNode is int)
+            if (oKey is int)
             {
 
                 // Save WebUser object
                 IWebUser webUserObject = (IWebUser)CompList.GetByID(m_WebUser);
                 if (webUserObject != null)
                 {
-                    res = InitInfoViewer(userNode, m_WebUser);
+                    res = InitInfoViewer(oKey, m_WebUser);
                     if (res.IsSuccess)
                     {
-                        webUserObject.WebUserKey = Converter.CastToInt(userNode);
+                        webUserObject.WebUserKey = Converter.CastToInt(oKey);
                         res = webUserObject.LoadByKey();
                         if (res.IsSuccess && !res.IsNoDataFound)
                         {
